@@ -22,7 +22,7 @@ namespace Daldelor.Device
          */
         private void GetMonitoringData()
         {
-
+            ReadQ1();
         }
 
         /** 
@@ -415,11 +415,12 @@ namespace Daldelor.Device
             NowExeStep = step;
             switch (step)
             {
-                // ScanGS and GetMonitoringData are accepted but do nothing.
+                // ScanGS is accepted but does nothing more than the scan of every pass.
                 case ENUM.EM.StepExeUPS.ScanGS:
                     break;
 
                 case ENUM.EM.StepExeUPS.GetMonitoringData:
+                    GetMonitoringData();
                     break;
 
                 case ENUM.EM.StepExeUPS.GS_Write:

@@ -25,6 +25,9 @@ namespace Daldelor.Communication
             serialPort = new SerialPort(port, int.Parse(baudRate), Parity.None, 8, StopBits.One);
         }
 
+        /** 
+         * @brief 確認連線，未開啟則開啟
+         */
         public override bool TestConnect()
         {
             try
@@ -39,6 +42,9 @@ namespace Daldelor.Communication
             return IsConnect;
         }
 
+        /** 
+         * @brief 傳送封包
+         */
         public override void SendCommand(byte[] data)
         {
             try
@@ -51,6 +57,9 @@ namespace Daldelor.Communication
             }
         }
 
+        /** 
+         * @brief 取得上次呼叫後收到的封包，不等待
+         */
         public override byte[] GetReceive()
         {
             if (!IsConnect) return null;
@@ -59,6 +68,9 @@ namespace Daldelor.Communication
             return data;
         }
 
+        /** 
+         * @brief 中斷連線
+         */
         public override void DisConnect()
         {
             serialPort.Close();

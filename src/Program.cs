@@ -17,6 +17,9 @@ namespace Daldelor.Device
          */
         private const string Commands = "commands: read, init, monitor, write, auto, stop, i TEXT, q3 TEXT, watts TEXT, reset on|off, comm TYPE PARM1 PARM2, status, exit";
 
+        /** 
+         * @brief 程式進入點
+         */
         public static void Main(string[] args)
         {
             if (args.Length < 3)

@@ -35,6 +35,9 @@ namespace Daldelor.Communication
             this.port = int.Parse(port);
         }
 
+        /** 
+         * @brief 確認連線，未開啟則開啟
+         */
         public override bool TestConnect()
         {
             try
@@ -53,6 +56,9 @@ namespace Daldelor.Communication
             return IsConnect;
         }
 
+        /** 
+         * @brief 傳送封包
+         */
         public override void SendCommand(byte[] data)
         {
             try
@@ -66,6 +72,9 @@ namespace Daldelor.Communication
             }
         }
 
+        /** 
+         * @brief 取得上次呼叫後收到的封包，不等待
+         */
         public override byte[] GetReceive()
         {
             if (!IsConnect) return null;
@@ -74,6 +83,9 @@ namespace Daldelor.Communication
             return data;
         }
 
+        /** 
+         * @brief 中斷連線
+         */
         public override void DisConnect()
         {
             if (client != null) client.Close();

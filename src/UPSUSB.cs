@@ -42,6 +42,9 @@ namespace Daldelor.Communication
             this.productId = Convert.ToInt32(productId, 16);
         }
 
+        /** 
+         * @brief 確認連線，未開啟則開啟
+         */
         public override bool TestConnect()
         {
             try
@@ -63,6 +66,9 @@ namespace Daldelor.Communication
             return IsConnect;
         }
 
+        /** 
+         * @brief 傳送封包
+         */
         public override void SendCommand(byte[] data)
         {
             try
@@ -83,6 +89,9 @@ namespace Daldelor.Communication
             }
         }
 
+        /** 
+         * @brief 取得上次呼叫後收到的封包，不等待
+         */
         public override byte[] GetReceive()
         {
             if (!IsConnect) return null;
@@ -103,6 +112,9 @@ namespace Daldelor.Communication
             return data.ToArray();
         }
 
+        /** 
+         * @brief 中斷連線
+         */
         public override void DisConnect()
         {
             if (stream != null) stream.Close();

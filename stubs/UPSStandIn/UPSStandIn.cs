@@ -185,6 +185,9 @@ namespace Daldelor.StandIn
             client.Close();
         }
 
+        /** 
+         * @brief 替身進入點
+         */
         public static void Main(string[] args)
         {
             UPSStandIn unit = new UPSStandIn(args.Length > 0 ? int.Parse(args[0]) : 0);

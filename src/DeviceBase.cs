@@ -49,12 +49,12 @@ namespace Daldelor.Device
          * @brief 執行動作
          * @details 執行動作包含掃描資訊, 監控數據讀取, 操作指令下達, 執行緒結束指令
          */
-        public Queue exeStep = new Queue();
+        public Queue exeStep = Queue.Synchronized(new Queue());
 
         /** 
          * @brief Show的事件欄位值
          */
-        public Queue showStep = new Queue();
+        public Queue showStep = Queue.Synchronized(new Queue());
 
         /** 
          * @brief 執行緒休眠的秒數
@@ -102,8 +102,8 @@ namespace Daldelor.Device
         public Thread thrd = null;
 
         /// <summary>
-        /// Queued from the caller's side and dequeued only by the worker thread; Queue is not
-        /// synchronized, so producer and worker share it without a lock.
+        /// Queued from the caller's side and dequeued only by the worker thread; both queues are
+        /// synchronized wrappers, so producer and worker can share them.
         /// </summary>
         public void SetExeStep(object step)
         {
@@ -193,10 +193,11 @@ namespace Daldelor.Device
                         catch(Exception e)
                         {
                             // If the stored port cannot be built, it falls back to COM1 at 57600,
-                            // the same as the field default, while CommParm1 and CommParm2 keep
-                            // the rejected values.
+                            // the same as the field default, and CommParm1 and CommParm2 record it.
+                            Tools.DaldelorTools.PrintCatchErr("BuildComm", e.ToString());
                             CommOBJ = new Communication.COMPort("COM1", "57600");
-                            e.ToString();
+                            CommParm1 = "COM1";
+                            CommParm2 = "57600";
                         }
                         break;
                     case 1:

@@ -31,6 +31,7 @@ namespace Daldelor.Device
         private bool CheckDevice()
         {
             int connectCount = 0;
+            int readCount = 0;
             do
             {
                 ReadI();
@@ -71,9 +72,8 @@ namespace Daldelor.Device
                 }
                 else
                 {
-                    // The loop ends only after 3 hits or 3 misses in a row, so an alternating or
-                    // absent link keeps this thread polling here, each ReadI taking at least 400
-                    // ms.
+                    // The loop ends after 3 hits or 3 misses in a row, each ReadI taking at least
+                    // 400 ms; after 9 reads with neither, the status stays as it was.
                     if (connectCount >= 0)
                     {
                         connectCount = -1;
@@ -91,7 +91,8 @@ namespace Daldelor.Device
                         }
                     }
                 }
-            }while(true);
+            }while(++readCount < 9);
+            return connectStatus;
         }
         
         /** 
@@ -508,11 +509,10 @@ namespace Daldelor.Device
             bool resetMode = false;
             while (true)
             {
-                // CheckDisableAuto clears the whole queue when its head is anything other than
-                // GS_Stop, so a GS_Write request can empty pending steps here.
+                // A GS_Stop or ThreadEnd at the head ends the write before it is done.
                 if (CheckDisableAuto())
                 {
-                    return true;
+                    return false;
                 }
 
                 WriteI();
@@ -548,28 +548,28 @@ namespace Daldelor.Device
 
             if (resetMode)
             {
-                // Each loop repeats until that reply arrives, with no limit and no stop check, so
-                // a unit that never comes back holds the worker here.
+                // Each loop repeats until that reply arrives, or until a GS_Stop or ThreadEnd is at
+                // the head of the queue.
                 do
                 {
                     ReadF();
                     if (showStep.Count == 0) showStep.Enqueue(ENUM.EM.ShowUPS.讀取中);
                     TestConnect();
-                } while (Info.F.Read == "");
+                } while (Info.F.Read == "" && !CheckDisableAuto());
 
                 do
                 {
                     ReadQ3();
                     if (showStep.Count == 0) showStep.Enqueue(ENUM.EM.ShowUPS.讀取中);
                     TestConnect();
-                } while (Info.Q3.Read == "");
+                } while (Info.Q3.Read == "" && !CheckDisableAuto());
 
                 do
                 {
                     ReadWatts();
                     if (showStep.Count == 0) showStep.Enqueue(ENUM.EM.ShowUPS.讀取中);
                     TestConnect();
-                } while (Info.Watts.Read == "");
+                } while (Info.Watts.Read == "" && !CheckDisableAuto());
 
             }
             else
@@ -648,9 +648,9 @@ namespace Daldelor.Device
                 CheckGSConnectInAuto();
             }
             
-            // GS_Stop is never dequeued by CheckDisableAuto; it is removed here along with
-            // anything queued behind it.
-            exeStep.Clear();
+            // GS_Stop is never dequeued by CheckDisableAuto; it is removed here, and a ThreadEnd
+            // stays for the worker loop.
+            if (exeStep.Count > 0 && (int)exeStep.Peek() == ENUM.EM.StepExeUPS.GS_Stop) exeStep.Dequeue();
             showStep.Enqueue(ENUM.EM.ShowUPS.停止自動偵測);
             return;
         }
@@ -745,13 +745,13 @@ namespace Daldelor.Device
         private bool CheckDisableAuto()
         {
             if (exeStep.Count == 0) return false;
-            if ((int)exeStep.Peek() == ENUM.EM.StepExeUPS.GS_Stop)
+            if ((int)exeStep.Peek() == ENUM.EM.StepExeUPS.GS_Stop || (int)exeStep.Peek() == ENUM.EM.StepExeUPS.ThreadEnd)
             {
                 return true;
             }
-            // Any step other than GS_Stop queued while this runs is thrown away, so auto mode
-            // ignores other commands.
-            exeStep.Clear();
+            // In auto mode any other step at the head is thrown away, so auto mode ignores other
+            // commands; a manual write leaves them queued for the worker loop.
+            if (NowExeStep == ENUM.EM.StepExeUPS.GS_StartWriteL) exeStep.Dequeue();
             return false;
         }
 

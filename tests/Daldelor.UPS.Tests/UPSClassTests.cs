@@ -118,6 +118,14 @@ namespace Daldelor.Tests
             Assert.Equal(ups.Info.Q3.Write, unit.Settings);
             Assert.Equal("1200", unit.Watts);
 
+            // 寫入中排入的讀取留待寫入後執行；排入的停止中斷寫入，不算成功
+            ups.SetExeStep(Step.GS_Write);
+            Assert.True(Run(ups, Step.GS_Read, Show.一般讀取成功));
+            SetWrite(ups, "1400");
+            ups.SetExeStep(Step.GS_Write);
+            Assert.True(Run(ups, Step.GS_Stop, Show.寫入失敗));
+            Assert.Equal("1200", unit.Watts);
+
             ups.Info.Watts.Write = "WW12";
             Assert.True(Run(ups, Step.GS_Write, Show.寫入失敗));
 
@@ -126,6 +134,13 @@ namespace Daldelor.Tests
             Assert.True(Run(ups, Step.GS_Write, Show.寫入成功));
             Assert.Equal(1, unit.Restarts);
             Assert.Equal("1300", ups.Info.Watts.Value);
+
+            // 重新啟動後機器不再回應，ThreadEnd仍結束等待與執行緒
+            ups.SetExeStep(Step.GS_Write);
+            Assert.True(WaitFor(() => unit.Restarts == 2));
+            unit.Unplug();
+            ups.SetExeStep(Step.ThreadEnd);
+            Assert.True(ups.thrd.Join(30000));
         }
 
         [Fact]
@@ -204,6 +219,13 @@ namespace Daldelor.Tests
             UPSClass ups = Link(unit);
             ups.SetExeStep(Step.ThreadEnd);
             Assert.True(ups.thrd.Join(20000));
+
+            UPSClass auto = Link(unit);
+            SetWrite(auto, "1200");
+            auto.SetExeStep(Step.GS_StartWriteL);
+            Assert.True(WaitFor(() => auto.NowExeStep == Step.GS_StartWriteL));
+            auto.SetExeStep(Step.ThreadEnd);
+            Assert.True(auto.thrd.Join(20000));
 
             UPSClass busy = Link(unit);
             SetWrite(busy, "1200");

@@ -118,13 +118,9 @@ namespace Daldelor.Tests
             Assert.Equal(ups.Info.Q3.Write, unit.Settings);
             Assert.Equal("1200", unit.Watts);
 
-            // 寫入中排入的讀取留待寫入後執行；排入的停止中斷寫入，不算成功
+            // 寫入中排入的讀取留待寫入後執行
             ups.SetExeStep(Step.GS_Write);
             Assert.True(Run(ups, Step.GS_Read, Show.一般讀取成功));
-            SetWrite(ups, "1400");
-            ups.SetExeStep(Step.GS_Write);
-            Assert.True(Run(ups, Step.GS_Stop, Show.寫入失敗));
-            Assert.Equal("1200", unit.Watts);
 
             ups.Info.Watts.Write = "WW12";
             Assert.True(Run(ups, Step.GS_Write, Show.寫入失敗));

@@ -622,7 +622,8 @@ namespace Daldelor.Device
         private void GS_WriteInAuto()
         {
             // The loop repeats write, wait for removal, then wait for reconnection, so each unit
-            // plugged in gets the same settings, until GS_Stop is at the head of the queue.
+            // plugged in gets the same settings, until GS_Stop or ThreadEnd is at the head of the
+            // queue.
             while (true)
             {
                 if (CheckDisableAuto())

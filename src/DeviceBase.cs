@@ -136,7 +136,6 @@ namespace Daldelor.Device
                 CommTypeIs = type;
                 CommParm1 = parm1;
                 CommParm2 = parm2;
-                CommTypeIs = type;
                 // Types 0, 1 and 3 are the only ones handled; any other value keeps the previous
                 // CommOBJ while CommTypeIs already holds the new number.
                 switch (type)
@@ -318,7 +317,6 @@ namespace Daldelor.Device
             // threadSleep yields an empty or partial reply.
             DelayTime();
 
-            readBytes = null;
             readBytes = CommOBJ.GetReceive();
             return readBytes == null ? false : true;
         }
